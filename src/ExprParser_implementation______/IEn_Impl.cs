@@ -1,0 +1,684 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using PABCSystem;
+using PABCSystem_implementation______;
+
+namespace ExprParser_implementation______
+{
+    #region IEnumerable implementation pseudo-classes
+
+    public partial class BodyCalcIterator1 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator1()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// States: 0 before the first call, 1 while yielding the body's actions, 2 after the
+        /// owner's Calc. Any call in state 2 returns false.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // CalcBodyCommand is called on the first MoveNext, so the body's sequence is built
+                // only when enumeration actually starts.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            // All body actions come first; an empty body yields just the owner's Calc.
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // The owner's Calc runs after the whole body, so it sees the body's results.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// Returns this only while unstarted; otherwise a new iterator for the same owner, which
+        /// calls CalcBodyCommand again.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator1 copy = new BodyCalcIterator1();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator1 copy = new BodyCalcIterator1();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator1()
+        {
+        }
+    }
+
+    public partial class BodyCalcIterator2 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator2()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// Same shape as BodyCalcIterator1: the body's actions, then the owner's Calc. State 2 is
+        /// terminal.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // The body sequence is fetched on the first MoveNext, not at construction.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // Last action, yielded once after the body is exhausted.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// A started instance is not reused; the copy shares owner and rebuilds the body sequence.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator2 copy = new BodyCalcIterator2();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator2 copy = new BodyCalcIterator2();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator2()
+        {
+        }
+    }
+
+    public partial class BodyCalcIterator3 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator3()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// The body's actions, then the owner's Calc. States 0, 1 and 2 as in BodyCalcIterator1.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // Built lazily on the first MoveNext.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // Yielded once, after every body action.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// Reuses this only in state 0; otherwise returns a fresh copy with the same owner.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator3 copy = new BodyCalcIterator3();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator3 copy = new BodyCalcIterator3();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator3()
+        {
+        }
+    }
+
+    public partial class BodyCalcIterator4 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator4()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// The body's actions, then the owner's Calc; a call in state 2 returns false.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // CalcBodyCommand runs once for each enumeration, on its first MoveNext.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // The owner's own step always comes last.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// Returns this only before the first MoveNext; otherwise returns a copy bound to owner.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator4 copy = new BodyCalcIterator4();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator4 copy = new BodyCalcIterator4();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator4()
+        {
+        }
+    }
+
+    public partial class BodyCalcIterator5 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator5()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// Post-order over the body: its actions, then the owner's Calc. State 2 is terminal.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // Fetched on the first call, so owner's state at that moment decides the body
+                // sequence.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // Yielded once, after the body is exhausted.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// A started instance hands out a copy with the same owner instead of itself.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator5 copy = new BodyCalcIterator5();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator5 copy = new BodyCalcIterator5();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator5()
+        {
+        }
+    }
+
+    public partial class BodyCalcIterator6 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    {
+
+        public void Initialize()
+        {
+        }
+
+        public BodyCalcIterator6()
+        {
+            Initialize();
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// The body's actions, then the owner's Calc; states as in the other body iterators.
+        /// </summary>
+        public bool MoveNext()
+        {
+            if (state == 0)
+            {
+                // Built lazily on the first MoveNext.
+                bodyCalc = owner.CalcBodyCommand();
+                bodySequence = bodyCalc;
+                bodyEnumerator = bodySequence.GetEnumerator();
+            }
+            else if (state != 1)
+            {
+                return false;
+            }
+            if (bodyEnumerator.MoveNext())
+            {
+                bodyAction = bodyEnumerator.Current;
+                current = bodyAction;
+                state = 1;
+                return true;
+            }
+
+            // Final action; afterwards MoveNext returns false.
+            ownAction = new Action(owner.Calc);
+            current = ownAction;
+            state = 2;
+            return true;
+        }
+
+        object IEnumerator.Current
+        {
+            get
+            {
+                object Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        /// <summary>
+        /// Reuses this only when unstarted; otherwise returns a fresh copy sharing owner.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            IEnumerator Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator6 copy = new BodyCalcIterator6();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        Action IEnumerator<Action>.Current
+        {
+            get
+            {
+                Action Result;
+                Result = current;
+                return Result;
+            }
+        }
+
+        IEnumerator<Action> IEnumerable<Action>.GetEnumerator()
+        {
+            IEnumerator<Action> Result;
+            if (state == 0)
+            {
+                Result = this;
+            }
+            else
+            {
+                BodyCalcIterator6 copy = new BodyCalcIterator6();
+                copy.owner = owner;
+                Result = copy;
+            }
+            return Result;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        static BodyCalcIterator6()
+        {
+        }
+    }
+    #endregion
+
+}

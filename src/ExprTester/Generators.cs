@@ -1,0 +1,172 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ExprTester
+{
+    public class PlusExprSequence : IEnumerable<TestExpr>
+    {
+        public PlusExprSequence()
+        {
+            Initialize();
+        }
+
+        public void Initialize()
+        {
+        }
+
+        public IEnumerator<TestExpr> GetEnumerator()
+        {
+            for (int i = 2; i <= 2; i++)
+            {
+                // Operands are drawn from depth exprCount - 1, so each level of nesting reduces
+                // the budget by one; the flag array has one entry per operand (i entries), unlike
+                // the multiplication sequence, which uses i - 1.
+                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                {
+                    foreach (bool[] k in Program.EnmrBoolArr(i))
+                    {
+                        TestPlusExpr test = new TestPlusExpr(a, k);
+                        yield return test;
+                    }
+                }
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+
+        public bool allowBrackets;
+        public int exprCount;
+    }
+
+    public class MultExprSequence : IEnumerable<TestExpr>
+    {
+        public MultExprSequence()
+        {
+            Initialize();
+        }
+
+        public void Initialize()
+        {
+        }
+
+        public IEnumerator<TestExpr> GetEnumerator()
+        {
+            // The loop bound makes i always 2, so each sequence yields only two-operand
+            // expressions.
+            for (int i = 2; i <= 2; i++)
+            {
+                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                {
+                    // With brackets allowed, an operand list holding more than one
+                    // string-containing expression is skipped entirely, so only zero or one such
+                    // operand reaches the checks below.
+                    if (allowBrackets && a.Count(ContainsStringOne) > 1) continue;
+                    // If any operand contains a string, every one of the i - 1 operator flags is
+                    // fixed to true instead of enumerating all 2^(i-1) combinations; for i = 2
+                    // that is one expression instead of two.
+                    if (a.Any(ContainsStringTwo))
+                    {
+                        yield return new TestMltExpr(a, PABCSystem.PABCSystem.ArrFill<bool>(i - 1, true));
+                    }
+                    else foreach (bool[] k in Program.EnmrBoolArr(i - 1))
+                    {
+                        var test = new TestMltExpr(a, k);
+                        yield return test;
+                    }
+                }
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+
+        public bool ContainsStringOne(TestExpr a)
+        {
+            TestExpr b = a;
+            return b.ContainsString();
+        }
+
+        public bool ContainsStringTwo(TestExpr a)
+        {
+            TestExpr b = a;
+            return b.ContainsString();
+        }
+
+        public bool allowBrackets;
+        public int exprCount;
+    }
+
+    public class PowExprSequence : IEnumerable<TestExpr>
+    {
+        public PowExprSequence()
+        {
+            Initialize();
+        }
+
+        public void Initialize()
+        {
+        }
+
+        public IEnumerator<TestExpr> GetEnumerator()
+        {
+            for (int i = 2; i <= 2; i++)
+            {
+                // Brackets are never allowed for power operands, whatever the other sequences use.
+                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, false, exprCount - 1))
+                {
+                    TestPowExpr test = new TestPowExpr(a);
+                    yield return test;
+                }
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+
+        public int exprCount;
+    }
+
+    public class FuncExprSequence : IEnumerable<TestExpr>
+    {
+        public FuncExprSequence()
+        {
+            Initialize();
+        }
+
+        public void Initialize()
+        {
+        }
+
+        public IEnumerator<TestExpr> GetEnumerator()
+        {
+            // j starts at 0, so function calls with zero, one and two arguments are all produced.
+            for (int j = 0; j <= 2; j++)
+            {
+                // boolFunc is passed where the other sequences pass the bracket setting.
+                foreach (TestExpr a in TestExpr.GetMultipleExprs(j, boolFunc, exprCount - 1))
+                {
+                    TestFuncExpr test = new TestFuncExpr("", a);
+                    yield return test;
+                }
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+
+        public bool boolFunc;
+        public int exprCount;
+    }
+
+}
