@@ -31,7 +31,7 @@ namespace ExprParser_implementation______
 		{
 			var err = false;
 			// Both bounds are converted before the source string is read, so an invalid bound
-			// fails before the first operand is evaluated.
+			// fails before the string is looked at.
 			var l = OptExprBase.ObjToNum(par[1].GetRes());
 			var r = OptExprBase.ObjToNum(par[2].GetRes());
 			if (double.IsNaN(l) || err || double.IsInfinity(l)) throw new CannotConvertToIntException(this, l);
@@ -64,11 +64,11 @@ namespace ExprParser_implementation______
 		}
 		
 		/// <summary>
-		/// Evaluation is a single step that computes all operands and the substring together.
+		/// The parameters' actions run first, then the substring.
 		/// </summary>
 		public override IEnumerable<Action> GetCalc()
 		{
-			yield return () => Calc();
+			return new BodyCalcIterator6 { owner = this };
 		}
 		
 		public override void Save(System.IO.BinaryWriter bw)
