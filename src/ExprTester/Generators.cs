@@ -23,7 +23,7 @@ namespace ExprTester
                 // Operands are drawn from depth exprCount - 1, so each level of nesting reduces
                 // the budget by one; the flag array has one entry per operand (i entries), unlike
                 // the multiplication sequence, which uses i - 1.
-                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
                 {
                     foreach (bool[] k in Program.EnmrBoolArr(i))
                     {
@@ -60,7 +60,7 @@ namespace ExprTester
             // expressions.
             for (int i = 2; i <= 2; i++)
             {
-                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
                 {
                     // With brackets allowed, an operand list holding more than one
                     // string-containing expression is skipped entirely, so only zero or one such
@@ -119,7 +119,7 @@ namespace ExprTester
             for (int i = 2; i <= 2; i++)
             {
                 // Brackets are never allowed for power operands, whatever the other sequences use.
-                foreach (TestExpr a in TestExpr.GetMultipleExprs(i, false, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, false, exprCount - 1))
                 {
                     TestPowExpr test = new TestPowExpr(a);
                     yield return test;
@@ -148,11 +148,12 @@ namespace ExprTester
 
         public IEnumerator<TestExpr> GetEnumerator()
         {
-            // j starts at 0, so function calls with zero, one and two arguments are all produced.
-            for (int j = 0; j <= 2; j++)
+            // j starts at 1, since GetMultipleExprs has no position for zero operands, so function
+            // calls with one and two arguments are produced.
+            for (int j = 1; j <= 2; j++)
             {
                 // boolFunc is passed where the other sequences pass the bracket setting.
-                foreach (TestExpr a in TestExpr.GetMultipleExprs(j, boolFunc, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(j, boolFunc, exprCount - 1))
                 {
                     TestFuncExpr test = new TestFuncExpr("", a);
                     yield return test;

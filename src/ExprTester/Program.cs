@@ -140,122 +140,22 @@ namespace ExprTester
 		
 		internal static IEnumerable<TestExpr> GetPlusExprs(bool AllowString, int recl)
 		{
-			// This gives 2 or 3 operands: floor(0..1.7) + 2.
-			int op_c = Convert.ToInt32(Math.Floor(Random() * 1.7) + 2);
-			// The HashSet compares the read-only wrappers by reference, so duplicate operand lists
-			// are not removed.
-			var ops = new HashSet<ReadOnlyCollection<TestExpr>>(GetMultipleExprs(op_c, AllowString, recl - 1).Select(a => Array.AsReadOnly(a)));
-			foreach (var op in ops)
-			{
-				yield return new TestPlusExpr(op.AsParallel().Any(IsStringExpr), op.Select(a => a.GetExpRes()));
-			}
+			return new PlusExprSequence { allowBrackets = AllowString, exprCount = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetMltExprs(bool AllowString, int recl)
 		{
-			int op_c = Convert.ToInt32(Math.Floor(Random() * 1.7) + 2);
-			var ops = new HashSet<ReadOnlyCollection<TestExpr>>(GetMultipleExprs(op_c, AllowString, recl - 1).Select(a => Array.AsReadOnly(a)));
-			foreach (var op in ops)
-			{
-				yield return new TestMltExpr(op.AsParallel().Any(HasStringValue), op.Select(a => a.GetExpRes()));
-			}
+			return new MultExprSequence { allowBrackets = AllowString, exprCount = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetPowExprs(int recl)
 		{
-			// Picks one element at an index from 0 to 20. ElementAt throws when the generated
-			// sequence is shorter than that.
-			TestExpr op = GetAnyExprs(false, recl-1).ElementAt(Convert.ToInt32(Random() * 20));
-			yield return new TestPowExpr(op);
+			return new PowExprSequence { exprCount = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetFuncExprs(bool AllowString, int recl)
 		{
-			// Each tuple holds these handlers: Item1 is the one-argument form for a numeric
-			// string, Item2 the one-argument form for a value, and Item3 and Item4 the
-			// two-argument forms. A null entry means that arity is skipped.
-			var funcs = new (Func<object,object>, Func<object,object>, Func<object,object,object>, Func<object,object,object>)[]
-			{
-				((o1) => (double)o1 < 0.0?throw new OkException():Math.Sqrt((double)o1),
-				 (o1) => (double)o1 < 0.0?null:(object)Math.Sqrt((double)o1),
-				 (o1, o2) => Math.Log((double)o1, (double)o2),
-				 (o1, o2) => Math.Log((double)o1, (double)o2)),
-				((o1) => Math.Sin((double)o1),
-				 (o1) => Math.Sin((double)o1),
-				 null, null),
-				((o1) => Math.Cos((double)o1),
-				 (o1) => Math.Cos((double)o1),
-				 null, null),
-				((o1) => ((double)o1).AsTryCstToInt(true, true),
-				 (o1) => ((double)o1).AsTryCstToInt(true, true),
-				 null, null),
-				((o1) => o1.ToString().Length,
-				 (o1) => o1.ToString().Length,
-				 null, null),
-				((o1) => PostNumber(o1) is double,
-				 (o1) => PostNumber(o1) is null?null:(object)IsReallyNumber((string)o1),
-				 null, null),
-				(null, null,
-				 (o1, o2) => AsCutStr((string)o1, (double)o2, (double)o2).Length,
-				 (o1, o2) => (double)AsCutStr((string)o1, (double)o2, (double)o2).Length),
-			};
-			
-			foreach (var F in funcs)
-			{
-				int args = Convert.ToInt32(Math.Floor(Random() * 2)) + 1;
-				// Only Item2 and Item4 are checked, so these decide whether the one- or
-				// two-argument form is tested.
-				if (F.Item2 is null && args == 1) continue;
-				if (F.Item4 is null && args == 2) continue;
-				var ops = new HashSet<ReadOnlyCollection<TestExpr>>(GetMultipleExprs(args, AllowString, recl - 1).Select(a => Array.AsReadOnly(a)));
-				foreach (var op in ops)
-				{
-					double o1 = 0, o2 = 0;
-					string os1 = "", os2 = "";
-					List<object> oo = new List<object>();
-					bool stroperand = false;
-					foreach (TestExpr te in op)
-					{
-						object _res = (te.GetExpRes());
-						switch (_res)
-						{
-							case double d:
-								// Once a string operand has been seen, a numeric operand after it
-								// first gets a null placeholder, which keeps positions aligned.
-								if (stroperand) oo.Add(null);
-								switch (oo.Count)
-								{
-									case 0:  o1 = d; break;
-									case 1:  o2 = d; break;
-									default: oo.Add(d); break;
-								}
-								break;
-							case string s:
-								oo.Add(PostNumber(s));
-								switch (oo.Count)
-								{
-									case 0:  os1 = s; break;
-									case 1:  os2 = s; break;
-									default: oo.Add(s); break;
-								}
-								stroperand = true;
-								break;
-						}
-					}
-					object res = null;
-					// An expected result is computed only when the operand count matches the
-					// collected values; otherwise it stays null.
-					if ((op.Count == 1 && oo.Count == 1))
-					{
-						if (stroperand && oo[0] is double)
-							res = F.Item1(os1);
-						else res = F.Item2((oo[0]));
-					}
-					if (op.Count == 2 && oo.Count == 2)
-						res = F.Item3(oo[0], oo[1]);
-					yield return new TestFuncExpr(op.AsParallel().Any(IsStringExpr), op.ElementAt(0).GetExpRes(), op.Skip(1).Select(a => a.GetExpRes()), res);
-				}
-			}
+			return new FuncExprSequence { boolFunc = AllowString, exprCount = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetVarExprs(bool AllowString)
@@ -316,37 +216,13 @@ namespace ExprTester
 		}
 		
 		/// <summary>
-		/// Enumerates tuples of c operands taken from one generated source array, recursing to fill
-		/// the remaining positions.
+		/// Enumerates every tuple of c operands, each position drawn from its own generator of
+		/// expressions of depth recl, the last position advancing fastest.
 		/// </summary>
 		internal static IEnumerable<TestExpr[]> GetMultipleExprs
 			(int c, bool AllowString, int recl)
 		{
-			TestExpr[] ret = new TestExpr[c];
-			TestExpr[] srcs = GetAnyExprs(AllowString, recl).ToArray();
-			for (int i = 0; i < c; i++)
-			foreach (var elm in srcs)
-			{
-				ret[i] =  elm;
-				if (i > 0)
-				{
-					foreach (var _ret in GetMultipleExprs(c - 1, AllowString, recl))
-					{
-						var oo = _ret.Clone() as TestExpr[];
-						for (int j = 1; j < c - i; j++)
-							oo[j + i] = _ret[j - 1];
-						yield return oo;
-					}
-				}
-				else
-				{
-					if (c > 1) foreach (var _ret in GetMultipleExprs(c - 1, AllowString, recl))
-					{
-						yield return ret.AsParallel().Select(a => a).Concat(_ret.AsParallel().Select(a1 => a1)).ToArray();
-					}
-					else yield return ret;
-				}
-			}
+			return new TestExprArrayEnumerator { paramCount = c, predMaxDepth = AllowString, stmMaxDepth = recl };
 		}
 
 		public TestExpr()
@@ -585,6 +461,79 @@ namespace ExprTester
 			ReservedWords[1] = "inf";
 			ReservedWords[2] = "nan";
 			Prohibited_names = Arr(ReservedWords);
+		}
+	}
+
+	public static class Program
+	{
+		/// <summary>
+		/// Every bool array of length n, each one a new array.
+		/// </summary>
+		public static IEnumerable<bool[]> EnmrBoolArr(int n)
+		{
+			for (int mask = 0; mask < 1 << n; mask++)
+			{
+				int m = mask;
+				yield return ArrGen(n, i => (m >> i & 1) == 0);
+			}
+		}
+
+		/// <summary>
+		/// Runs one expression through its model and, as text, through ExprParser. False when the
+		/// model skips it; else equ is the similarity of the two results (NaN when ExprParser
+		/// raised an exception), and report the line to print for a result below 1 or an
+		/// exception, null otherwise.
+		/// </summary>
+		internal static bool CheckExpr(TestExpr te, out double equ, out string report)
+		{
+			equ = double.NaN;
+			report = null;
+			object exp;
+			try
+			{
+				te.FindAllVars();
+				exp = te.GetExpRes();
+			}
+			catch (OkException)
+			{
+				return false;
+			}
+			var text = te.ToString();
+			object res;
+			try
+			{
+				var w = OptExprWrapper.FromExpr(Expr.FromString(text), te.NumVars.Keys, te.StrVars.Keys);
+				res = w.Calc(w.n_vars_names.ConvertAll(n => te.NumVars[n]), w.s_vars_names.ConvertAll(n => te.StrVars[n]),
+					w.o_vars_names.ConvertAll(n => te.ObjVars.TryGetValue(n, out var o) ? o : null));
+			}
+			catch (Exception e)
+			{
+				report = $"{text}: {e.GetType().Name}: {e.Message}";
+				return true;
+			}
+			equ = ExprRes.CalcEqu(ExprRes.op_Explicit(exp), ExprRes.op_Explicit(res));
+			if (equ < 1) report = $"{equ:0.###} {text} model: {ExprRes.op_Explicit(exp)} ExprParser: {ExprRes.op_Explicit(res)}";
+			return true;
+		}
+
+		/// <summary>
+		/// Arguments: the depth of the expressions (2) and whether text is allowed (true).
+		/// </summary>
+		public static void Main(string[] args)
+		{
+			int depth = args.Length > 0 ? int.Parse(args[0]) : 2;
+			bool allowString = args.Length > 1 ? bool.Parse(args[1]) : true;
+			int total = 0, skipped = 0, differ = 0, rejected = 0;
+			var exprs = new TestExprSource(allowString, depth).GetExprEnumerator(0);
+			while (exprs.MoveNext())
+			{
+				total++;
+				if (!CheckExpr(exprs.Current, out var equ, out var report)) skipped++;
+				else if (double.IsNaN(equ)) rejected++;
+				else if (equ < 1) differ++;
+				if (report != null) Console.WriteLine(report);
+			}
+			Console.WriteLine($"{total} expressions: {skipped} skipped, {total - skipped - differ - rejected} equal, {differ} differ, {rejected} rejected by ExprParser");
 		}
 	}
 }
