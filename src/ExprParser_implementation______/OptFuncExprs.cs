@@ -31,7 +31,15 @@ namespace ExprParser_implementation______
 
         public void CheckParamsBase()
         {
-            if (par.Length != GetTps().Length) throw new InnerException($"{name} takes {GetTps().Length} parameters, not {par.Length}");
+            CheckParamCount(name, par, GetTps());
+        }
+
+        /// <summary>
+        /// The parameter count must match the types the function takes.
+        /// </summary>
+        internal static void CheckParamCount(string name, OptExprBase[] par, Type[] tps)
+        {
+            if (par.Length != tps.Length) throw new InnerException($"{name} takes {tps.Length} parameters, not {par.Length}");
         }
 
         public IEnumerable<Action> CalcBodyCommand()
@@ -79,7 +87,7 @@ namespace ExprParser_implementation______
 
         public void CheckParamsBase()
         {
-            if (par.Length != GetTps().Length) throw new InnerException($"{name} takes {GetTps().Length} parameters, not {par.Length}");
+            OptSFuncExpr.CheckParamCount(name, par, GetTps());
         }
 
         public IEnumerable<Action> CalcBodyCommand()

@@ -49,7 +49,7 @@ namespace PABCSystem_implementation______
 {
     public static class PABCSystem_implementation______
     {
-        public static TResult[] ConvertAll<T, TResult>(T[] a, Func<T, TResult> f) => a.Select(f).ToArray();
+        public static TResult[] ConvertAll<T, TResult>(T[] a, Func<T, TResult> f) => global::PABCSystem.PABCSystem.ConvertAll(a, f);
 
         /// <summary>The integers from a to b, both included.</summary>
         public static IEnumerable<int> To(int a, int b) => Enumerable.Range(a, b - a + 1);
