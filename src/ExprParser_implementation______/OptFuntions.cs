@@ -36,11 +36,11 @@ namespace ExprParser_implementation______
 			var r = OptExprBase.ObjToNum(par[2].GetRes());
 			if (double.IsNaN(l) || err || double.IsInfinity(l)) throw new CannotConvertToIntException(this, l);
 			if (double.IsNaN(r) || err || double.IsInfinity(r)) throw new CannotConvertToIntException(this, r);
-			// Rounds half up by adding 0.5 before truncation to BigInteger. For example, 2.5
-			// becomes 3, 2.4 becomes 2, and -0.4 becomes 0. BigInteger keeps huge doubles from
-			// overflowing before the range check.
-			var _l = new System.Numerics.BigInteger(l + 0.5);
-			var _r = new System.Numerics.BigInteger(r + 0.5);
+			// Rounds half up by adding 0.5 and flooring before conversion to BigInteger. For
+			// example, 2.5 becomes 3, 2.4 becomes 2, -0.4 becomes 0 and -1 stays -1. BigInteger
+			// keeps huge doubles from overflowing before the range check.
+			var _l = new System.Numerics.BigInteger(Math.Floor(l + 0.5));
+			var _r = new System.Numerics.BigInteger(Math.Floor(r + 0.5));
 			// Reversed bounds are normalized, so CutStr(s, 4, 1) returns the same result as
 			// CutStr(s, 1, 4).
 			if (_r < _l) Swap(ref _l, ref _r);
