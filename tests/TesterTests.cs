@@ -15,6 +15,7 @@ namespace ExprParser.Tests
             {
                 new TestPlusExpr(new TestExpr[] { new TestConstExpr(-2.5), new TestVarExpr("x", 3.0) }, new[] { true, false }),
                 new TestMltExpr(new TestExpr[] { new TestVarExpr("s", "ab"), new TestConstExpr(3.0) }, new[] { true }),
+                new TestMltExpr(new TestExpr[] { new TestVarExpr("t", "ab"), new TestConstExpr(2.0), new TestConstExpr(4.0) }, new[] { true, false }),
                 new TestPlusExpr(new TestExpr[] { new TestVarExpr("o", "a", true), new TestConstExpr(1.5) }, new[] { true, true }),
                 new TestMltExpr(new TestExpr[] { new TestVarExpr("y", 4.0), new TestPlusExpr(new TestExpr[] { new TestConstExpr(1.0), new TestVarExpr("z", -1.0, true) }, new[] { true, false }) }, new[] { false }),
             };

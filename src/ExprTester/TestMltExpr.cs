@@ -38,6 +38,9 @@ namespace ExprTester
                 // For string repetition, only the first string is used. The remaining non-string
                 // operands are folded into a count.
                 string st = res.First(a => a is string) as string;
+                // Each factor keeps the operator before it (the first factor multiplies), so the
+                // flags stay with their factors once the string is removed.
+                bool[] flags = res.Select((a, i) => i == 0 || SignFlags[i - 1]).Where((f, i) => !(res.ElementAt(i) is string)).ToArray();
                 res = res.Where(a => !(a is string));
                 // Any null factor makes the result the empty string.
                 if (res.Any(a => a == null))
@@ -45,13 +48,11 @@ namespace ExprTester
                     return "";
                 }
 
-                double c = (double)res.First();
+                double c = 1;
 
-                // Skip(1) restarts the index at 0, so SignFlags[i] here refers to the operator
-                // before the (i+1)-th factor.
-                res.Skip(1).ForEach((a, i) =>
+                res.ForEach((a, i) =>
                 {
-                    if (SignFlags[i])
+                    if (flags[i])
                         c *= (double)a;
                     else
                         c /= (double)a;
