@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ExprTester
 {
-    // The fields of the sequences in TestExpr.cs.
+    // The fields of the sequences in TestExprEnumerators.cs.
 
     public partial class TestExprArrayEnumerator
     {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace ExprParser
 {
-    // The fields of the GetCalc sequences in IEn_Impl.cs: owner is the node whose children's
-    // actions, then own Calc, they yield.
+    // The fields of the GetCalc sequences in CalcIterators.cs: owner is the node whose
+    // children's actions, then own Calc, they yield.
 
     public partial class PositiveCalcIterator
     {

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 namespace ExprParser_implementation______
 {
-    // The fields of the GetCalc sequences in IEn_Impl.cs, one for each function in the order of
-    // OptConverter.FuncTypes: the parameters' actions (CalcBodyCommand), then the owner's Calc.
+    // The fields of the GetCalc sequences in FuncCalcIterators.cs, one for each function in the
+    // order of OptConverter.FuncTypes: the parameters' actions (CalcBodyCommand), then the owner's
+    // Calc.
 
     public partial class BodyCalcIterator1
     {
