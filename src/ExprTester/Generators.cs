@@ -20,10 +20,10 @@ namespace ExprTester
         {
             for (int i = 2; i <= 2; i++)
             {
-                // Operands are drawn from depth exprCount - 1, so each level of nesting reduces
+                // Operands are drawn from depth maxDepth - 1, so each level of nesting reduces
                 // the budget by one; the flag array has one entry per operand (i entries), unlike
                 // the multiplication sequence, which uses i - 1.
-                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowString, maxDepth - 1))
                 {
                     foreach (bool[] k in Program.EnmrBoolArr(i))
                     {
@@ -39,8 +39,8 @@ namespace ExprTester
             return this.GetEnumerator();
         }
 
-        public bool allowBrackets;
-        public int exprCount;
+        public bool allowString;
+        public int maxDepth;
     }
 
     public class MultExprSequence : IEnumerable<TestExpr>
@@ -60,16 +60,16 @@ namespace ExprTester
             // expressions.
             for (int i = 2; i <= 2; i++)
             {
-                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowBrackets, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, allowString, maxDepth - 1))
                 {
-                    // With brackets allowed, an operand list holding more than one
-                    // string-containing expression is skipped entirely, so only zero or one such
-                    // operand reaches the checks below.
-                    if (allowBrackets && a.Count(ContainsStringOne) > 1) continue;
+                    // With text allowed, an operand list holding more than one string-containing
+                    // expression is skipped entirely, so only zero or one such operand reaches the
+                    // checks below.
+                    if (allowString && a.Count(ContainsString) > 1) continue;
                     // If any operand contains a string, every one of the i - 1 operator flags is
                     // fixed to true instead of enumerating all 2^(i-1) combinations; for i = 2
                     // that is one expression instead of two.
-                    if (a.Any(ContainsStringTwo))
+                    if (a.Any(ContainsString))
                     {
                         yield return new TestMltExpr(a, PABCSystem.PABCSystem.ArrFill<bool>(i - 1, true));
                     }
@@ -87,20 +87,13 @@ namespace ExprTester
             return this.GetEnumerator();
         }
 
-        public bool ContainsStringOne(TestExpr a)
+        public bool ContainsString(TestExpr a)
         {
-            TestExpr b = a;
-            return b.ContainsString();
+            return a.ContainsString();
         }
 
-        public bool ContainsStringTwo(TestExpr a)
-        {
-            TestExpr b = a;
-            return b.ContainsString();
-        }
-
-        public bool allowBrackets;
-        public int exprCount;
+        public bool allowString;
+        public int maxDepth;
     }
 
     public class PowExprSequence : IEnumerable<TestExpr>
@@ -118,8 +111,8 @@ namespace ExprTester
         {
             for (int i = 2; i <= 2; i++)
             {
-                // Brackets are never allowed for power operands, whatever the other sequences use.
-                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, false, exprCount - 1))
+                // Text is never allowed for power operands, whatever the other sequences use.
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(i, false, maxDepth - 1))
                 {
                     TestPowExpr test = new TestPowExpr(a);
                     yield return test;
@@ -132,7 +125,7 @@ namespace ExprTester
             return this.GetEnumerator();
         }
 
-        public int exprCount;
+        public int maxDepth;
     }
 
     public class FuncExprSequence : IEnumerable<TestExpr>
@@ -152,8 +145,7 @@ namespace ExprTester
             // calls with one and two arguments are produced.
             for (int j = 1; j <= 2; j++)
             {
-                // boolFunc is passed where the other sequences pass the bracket setting.
-                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(j, boolFunc, exprCount - 1))
+                foreach (TestExpr[] a in TestExpr.GetMultipleExprs(j, allowString, maxDepth - 1))
                 {
                     TestFuncExpr test = new TestFuncExpr("", a);
                     yield return test;
@@ -166,8 +158,8 @@ namespace ExprTester
             return this.GetEnumerator();
         }
 
-        public bool boolFunc;
-        public int exprCount;
+        public bool allowString;
+        public int maxDepth;
     }
 
 }

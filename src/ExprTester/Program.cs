@@ -140,22 +140,22 @@ namespace ExprTester
 		
 		internal static IEnumerable<TestExpr> GetPlusExprs(bool AllowString, int recl)
 		{
-			return new PlusExprSequence { allowBrackets = AllowString, exprCount = recl };
+			return new PlusExprSequence { allowString = AllowString, maxDepth = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetMltExprs(bool AllowString, int recl)
 		{
-			return new MultExprSequence { allowBrackets = AllowString, exprCount = recl };
+			return new MultExprSequence { allowString = AllowString, maxDepth = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetPowExprs(int recl)
 		{
-			return new PowExprSequence { exprCount = recl };
+			return new PowExprSequence { maxDepth = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetFuncExprs(bool AllowString, int recl)
 		{
-			return new FuncExprSequence { boolFunc = AllowString, exprCount = recl };
+			return new FuncExprSequence { allowString = AllowString, maxDepth = recl };
 		}
 		
 		internal static IEnumerable<TestExpr> GetVarExprs(bool AllowString)
@@ -222,7 +222,7 @@ namespace ExprTester
 		internal static IEnumerable<TestExpr[]> GetMultipleExprs
 			(int c, bool AllowString, int recl)
 		{
-			return new TestExprArrayEnumerator { paramCount = c, predMaxDepth = AllowString, stmMaxDepth = recl };
+			return new TestExprArrayEnumerator { paramCount = c, allowString = AllowString, maxDepth = recl };
 		}
 
 		public TestExpr()

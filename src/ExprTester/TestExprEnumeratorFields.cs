@@ -9,11 +9,11 @@ namespace ExprTester
         /// <summary>How many operands a tuple has; at least one.</summary>
         public int paramCount;
         /// <summary>Whether the operands may hold text (GetAnyExprs' AllowString).</summary>
-        public bool predMaxDepth;
+        public bool allowString;
         /// <summary>The depth of the operands (GetAnyExprs' recl).</summary>
-        public int stmMaxDepth;
-        int state, count, index, stmDepth;
-        bool predDepth;
+        public int maxDepth;
+        int state, count, index, depth;
+        bool useString;
         TestExpr[] paramList, paramValues, current;
         IEnumerator<TestExpr>[] paramEnumerators;
     }

@@ -28,15 +28,15 @@ namespace ExprTester {
         public bool MoveNext() {
             bool Result = false;
             if ( state == 0 ) {
-                stmDepth = stmMaxDepth;
-                predDepth = predMaxDepth;
+                depth = maxDepth;
+                useString = allowString;
                 count = paramCount;
                 paramList = new TestExpr[ count ];
-                // One independent generator per parameter; the lambda reads predDepth and
-                // stmDepth, so they must be set before this call.
+                // One independent generator per parameter; the lambda reads useString and
+                // depth, so they must be set before this call.
                 paramEnumerators = PABCSystem.PABCSystem.ArrGen<IEnumerator<TestExpr>>( count, ( int a ) => {
                     IEnumerator<TestExpr> enumerator;
-                    enumerator = TestExpr.GetAnyExprs( predDepth, stmDepth ).GetEnumerator( );
+                    enumerator = TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
                     return enumerator;
                 } );
                 index = 0;
@@ -70,7 +70,7 @@ namespace ExprTester {
                     // comes back to this position, after the position to its left has moved on.
                     // Because GetAnyExprs is called again, later rounds can get different random
                     // expressions.
-                    paramEnumerators[ index ] = TestExpr.GetAnyExprs( predDepth, stmDepth ).GetEnumerator( );
+                    paramEnumerators[ index ] = TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
                     index = index - 1;
                     // Position 0 ran out, so every combination has been produced.
                     if ( index == -1 ) {
@@ -101,8 +101,8 @@ namespace ExprTester {
             else {
                 TestExprArrayEnumerator copy = new TestExprArrayEnumerator( );
                 copy.paramCount = paramCount;
-                copy.predMaxDepth = predMaxDepth;
-                copy.stmMaxDepth = stmMaxDepth;
+                copy.allowString = allowString;
+                copy.maxDepth = maxDepth;
                 Result = copy;
             }
             return Result;
@@ -124,8 +124,8 @@ namespace ExprTester {
             else {
                 TestExprArrayEnumerator copy = new TestExprArrayEnumerator( );
                 copy.paramCount = paramCount;
-                copy.predMaxDepth = predMaxDepth;
-                copy.stmMaxDepth = stmMaxDepth;
+                copy.allowString = allowString;
+                copy.maxDepth = maxDepth;
                 Result = copy;
             }
             return Result;
@@ -139,7 +139,7 @@ namespace ExprTester {
         /// </summary>
         public IEnumerator<TestExpr> CreateEnumerator( int index ) {
             IEnumerator<TestExpr> Result;
-            Result = TestExpr.GetAnyExprs( predDepth, stmDepth ).GetEnumerator( );
+            Result = TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
             return Result;
         }
 
