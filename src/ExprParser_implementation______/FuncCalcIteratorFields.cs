@@ -7,7 +7,7 @@ namespace ExprParser_implementation______
     // order of OptConverter.FuncTypes: the parameters' actions (CalcBodyCommand), then the owner's
     // Calc.
 
-    public partial class BodyCalcIterator1
+    public partial class LengthCalcIterator
     {
         public OptFunc_Length owner;
         int state;
@@ -16,7 +16,7 @@ namespace ExprParser_implementation______
         IEnumerator<Action> bodyEnumerator;
     }
 
-    public partial class BodyCalcIterator2
+    public partial class NumCalcIterator
     {
         public OptFunc_Num owner;
         int state;
@@ -25,7 +25,7 @@ namespace ExprParser_implementation______
         IEnumerator<Action> bodyEnumerator;
     }
 
-    public partial class BodyCalcIterator3
+    public partial class OrdCalcIterator
     {
         public OptFunc_Ord owner;
         int state;
@@ -34,7 +34,7 @@ namespace ExprParser_implementation______
         IEnumerator<Action> bodyEnumerator;
     }
 
-    public partial class BodyCalcIterator4
+    public partial class DeflyNumCalcIterator
     {
         public OptFunc_DeflyNum owner;
         int state;
@@ -43,7 +43,7 @@ namespace ExprParser_implementation______
         IEnumerator<Action> bodyEnumerator;
     }
 
-    public partial class BodyCalcIterator5
+    public partial class StrCalcIterator
     {
         public OptFunc_Str owner;
         int state;
@@ -52,7 +52,7 @@ namespace ExprParser_implementation______
         IEnumerator<Action> bodyEnumerator;
     }
 
-    public partial class BodyCalcIterator6
+    public partial class CutStrCalcIterator
     {
         public OptFunc_CutStr owner;
         int state;

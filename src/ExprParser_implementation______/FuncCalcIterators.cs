@@ -8,14 +8,14 @@ namespace ExprParser_implementation______
 {
     #region IEnumerable implementation pseudo-classes
 
-    public partial class BodyCalcIterator1 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class LengthCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator1()
+        public LengthCalcIterator()
         {
             Initialize();
         }
@@ -81,7 +81,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator1 copy = new BodyCalcIterator1();
+                LengthCalcIterator copy = new LengthCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -107,7 +107,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator1 copy = new BodyCalcIterator1();
+                LengthCalcIterator copy = new LengthCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -118,19 +118,19 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator1()
+        static LengthCalcIterator()
         {
         }
     }
 
-    public partial class BodyCalcIterator2 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class NumCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator2()
+        public NumCalcIterator()
         {
             Initialize();
         }
@@ -140,7 +140,7 @@ namespace ExprParser_implementation______
         }
 
         /// <summary>
-        /// Same shape as BodyCalcIterator1: the body's actions, then the owner's Calc. State 2 is
+        /// Same shape as LengthCalcIterator: the body's actions, then the owner's Calc. State 2 is
         /// terminal.
         /// </summary>
         public bool MoveNext()
@@ -193,7 +193,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator2 copy = new BodyCalcIterator2();
+                NumCalcIterator copy = new NumCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -219,7 +219,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator2 copy = new BodyCalcIterator2();
+                NumCalcIterator copy = new NumCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -230,19 +230,19 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator2()
+        static NumCalcIterator()
         {
         }
     }
 
-    public partial class BodyCalcIterator3 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class OrdCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator3()
+        public OrdCalcIterator()
         {
             Initialize();
         }
@@ -252,7 +252,7 @@ namespace ExprParser_implementation______
         }
 
         /// <summary>
-        /// The body's actions, then the owner's Calc. States 0, 1 and 2 as in BodyCalcIterator1.
+        /// The body's actions, then the owner's Calc. States 0, 1 and 2 as in LengthCalcIterator.
         /// </summary>
         public bool MoveNext()
         {
@@ -304,7 +304,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator3 copy = new BodyCalcIterator3();
+                OrdCalcIterator copy = new OrdCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -330,7 +330,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator3 copy = new BodyCalcIterator3();
+                OrdCalcIterator copy = new OrdCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -341,19 +341,19 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator3()
+        static OrdCalcIterator()
         {
         }
     }
 
-    public partial class BodyCalcIterator4 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class DeflyNumCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator4()
+        public DeflyNumCalcIterator()
         {
             Initialize();
         }
@@ -415,7 +415,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator4 copy = new BodyCalcIterator4();
+                DeflyNumCalcIterator copy = new DeflyNumCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -441,7 +441,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator4 copy = new BodyCalcIterator4();
+                DeflyNumCalcIterator copy = new DeflyNumCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -452,19 +452,19 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator4()
+        static DeflyNumCalcIterator()
         {
         }
     }
 
-    public partial class BodyCalcIterator5 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class StrCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator5()
+        public StrCalcIterator()
         {
             Initialize();
         }
@@ -527,7 +527,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator5 copy = new BodyCalcIterator5();
+                StrCalcIterator copy = new StrCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -553,7 +553,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator5 copy = new BodyCalcIterator5();
+                StrCalcIterator copy = new StrCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -564,19 +564,19 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator5()
+        static StrCalcIterator()
         {
         }
     }
 
-    public partial class BodyCalcIterator6 : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
+    public partial class CutStrCalcIterator : IEnumerable<Action>, IEnumerable, IEnumerator<Action>, IDisposable, IEnumerator
     {
 
         public void Initialize()
         {
         }
 
-        public BodyCalcIterator6()
+        public CutStrCalcIterator()
         {
             Initialize();
         }
@@ -638,7 +638,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator6 copy = new BodyCalcIterator6();
+                CutStrCalcIterator copy = new CutStrCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -664,7 +664,7 @@ namespace ExprParser_implementation______
             }
             else
             {
-                BodyCalcIterator6 copy = new BodyCalcIterator6();
+                CutStrCalcIterator copy = new CutStrCalcIterator();
                 copy.owner = owner;
                 Result = copy;
             }
@@ -675,7 +675,7 @@ namespace ExprParser_implementation______
         {
         }
 
-        static BodyCalcIterator6()
+        static CutStrCalcIterator()
         {
         }
     }

@@ -136,7 +136,7 @@ namespace ExprParser_implementation______
 
         public override IEnumerable<Action> GetCalc()
         {
-            return new BodyCalcIterator1 { owner = this };
+            return new LengthCalcIterator { owner = this };
         }
 
         public override void Save(BinaryWriter bw)
@@ -172,7 +172,7 @@ namespace ExprParser_implementation______
 
         public override IEnumerable<Action> GetCalc()
         {
-            return new BodyCalcIterator2 { owner = this };
+            return new NumCalcIterator { owner = this };
         }
 
         public override void Save(BinaryWriter bw)
@@ -209,7 +209,7 @@ namespace ExprParser_implementation______
 
         public override IEnumerable<Action> GetCalc()
         {
-            return new BodyCalcIterator3 { owner = this };
+            return new OrdCalcIterator { owner = this };
         }
 
         public override void Save(BinaryWriter bw)
@@ -250,7 +250,7 @@ namespace ExprParser_implementation______
 
         public override IEnumerable<Action> GetCalc()
         {
-            return new BodyCalcIterator4 { owner = this };
+            return new DeflyNumCalcIterator { owner = this };
         }
 
         public override void Save(BinaryWriter bw)
@@ -287,7 +287,7 @@ namespace ExprParser_implementation______
 
         public override IEnumerable<Action> GetCalc()
         {
-            return new BodyCalcIterator5 { owner = this };
+            return new StrCalcIterator { owner = this };
         }
 
         public override void Save(BinaryWriter bw)

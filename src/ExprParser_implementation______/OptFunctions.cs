@@ -68,7 +68,7 @@ namespace ExprParser_implementation______
 		/// </summary>
 		public override IEnumerable<Action> GetCalc()
 		{
-			return new BodyCalcIterator6 { owner = this };
+			return new CutStrCalcIterator { owner = this };
 		}
 		
 		public override void Save(System.IO.BinaryWriter bw)
