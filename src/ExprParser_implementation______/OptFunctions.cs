@@ -29,33 +29,32 @@ namespace ExprParser_implementation______
 		
 		public void Calc()
 		{
-			var err = false;
 			// Both bounds are converted before the source string is read, so an invalid bound
 			// fails before the string is looked at.
 			var l = OptExprBase.ObjToNum(par[1].GetRes());
 			var r = OptExprBase.ObjToNum(par[2].GetRes());
-			if (double.IsNaN(l) || err || double.IsInfinity(l)) throw new CannotConvertToIntException(this, l);
-			if (double.IsNaN(r) || err || double.IsInfinity(r)) throw new CannotConvertToIntException(this, r);
+			if (double.IsNaN(l) || double.IsInfinity(l)) throw new CannotConvertToIntException(this, l);
+			if (double.IsNaN(r) || double.IsInfinity(r)) throw new CannotConvertToIntException(this, r);
 			// Rounds half up by adding 0.5 and flooring before conversion to BigInteger. For
 			// example, 2.5 becomes 3, 2.4 becomes 2, -0.4 becomes 0 and -1 stays -1. BigInteger
 			// keeps huge doubles from overflowing before the range check.
-			var _l = new System.Numerics.BigInteger(Math.Floor(l + 0.5));
-			var _r = new System.Numerics.BigInteger(Math.Floor(r + 0.5));
+			var from = new System.Numerics.BigInteger(Math.Floor(l + 0.5));
+			var to = new System.Numerics.BigInteger(Math.Floor(r + 0.5));
 			// Reversed bounds are normalized, so CutStr(s, 4, 1) returns the same result as
 			// CutStr(s, 1, 4).
-			if (_r < _l) Swap(ref _l, ref _r);
+			if (to < from) Swap(ref from, ref to);
 			res = OptExprBase.ObjToStr(par[0].GetRes());
-			if (_l < 0 || err || _r < 0) throw new CutOutOfRangeException(this, res, _l, _r);
+			if (from < 0 || to < 0) throw new CutOutOfRangeException(this, res, from, to);
 			// Both bounds must be valid indices. Because of this, an empty string always throws
 			// and never yields an empty result.
-			if (_l >= res.Length || err || _r >= res.Length) throw new CutOutOfRangeException(this, res, _l, _r);
+			if (from >= res.Length || to >= res.Length) throw new CutOutOfRangeException(this, res, from, to);
 			// These casts cannot overflow, because both values were checked above to lie in
 			// 0..Length-1.
-			var __l = (int)_l;
-			var __r = (int)(_r);
+			var start = (int)from;
+			var end = (int)to;
 			// The end bound is inclusive. For example, "abcdef" with 1 and 3 gives length 3 - 1 +
 			// 1 = 3, which is "bcd".
-			res = res.Substring(__l, (__r - __l + 1));
+			res = res.Substring(start, end - start + 1);
 		}
 		
 		public IEnumerable<Action> GetCalcFromBase()
@@ -180,8 +179,7 @@ namespace ExprParser_implementation______
 			if (FuncTypes.ContainsKey(name)) 
 			{
 				var del  = FuncTypes[name];
-				OptExprBase[] pars;
-				pars = PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll<Expr, OptExprBase>(e.par, x => GetOptExpr(x) as OptExprBase);
+				var pars = PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll<Expr, OptExprBase>(e.par, x => GetOptExpr(x) as OptExprBase);
 				return del(pars);
 			}
 			else throw new UnknownFunctionNameException(e, e.name);
@@ -254,7 +252,7 @@ namespace ExprParser_implementation______
 			List<string> o_vn = new List<string>();
 			// Every variable name is grouped as numeric, string or object. Any name found in
 			// neither list defaults to object.
-			foreach (string varname in e_.GetVarNames(null, null, null).Cast<string>())
+			foreach (string varname in e_.GetVarNames(null, null, null))
 			{
 				if (g_n_vars_names.Contains(varname)) n_vn.Add(varname);
 				else if (g_s_vars_names.Contains(varname)) s_vn.Add(varname);
@@ -285,7 +283,7 @@ namespace ExprParser_implementation______
 			ret.o_vars = o_vars;
 			// All evaluation steps are chained into one multicast delegate in order. A tree with
 			// no steps leaves MainCalcProc null.
-			var calc = Delegate.Combine(e_.GetCalc().Select(a => a as Delegate).ToArray()) as Action;
+			var calc = Delegate.Combine(e_.GetCalc().ToArray()) as Action;
 			if (calc != null) ret.MainCalcProc = calc.Invoke;
 			else ret.MainCalcProc = null;
 			
