@@ -381,9 +381,7 @@ namespace ExprTester
 		
 		public override string ToString()
 		{
-			string ret = "";
-			ret = ExprRes.op_Explicit(res).ToString();
-			return ret;
+			return ExprRes.op_Explicit(res).ToString();
 		}
 		
 		protected internal TestConstExpr()
@@ -438,9 +436,7 @@ namespace ExprTester
 		
 		public override string ToString()
 		{
-			string ret = "";
-			ret = name;
-			return ret;
+			return name;
 		}
 		
 		protected internal TestVarExpr()

@@ -67,16 +67,13 @@ namespace ExprTester
                 // OkException. Variable names must be unique across the whole tree.
                 Func<string, string> MakeUnique = (name) =>
                 {
-                    string res = "";
-                    string name_unique = name;
-                    if (NumVars.ContainsKey(name_unique))
+                    if (NumVars.ContainsKey(name))
                         throw new OkException();
-                    if (StrVars.ContainsKey(name_unique))
+                    if (StrVars.ContainsKey(name))
                         throw new OkException();
-                    if (ObjVars.ContainsKey(name_unique))
+                    if (ObjVars.ContainsKey(name))
                         throw new OkException();
-                    res = name_unique;
-                    return res;
+                    return name;
                 };
                 foreach (var kv in subexpr.NumVars)
                 {

@@ -34,11 +34,8 @@ namespace ExprTester {
                 paramList = new TestExpr[ count ];
                 // One independent generator per parameter; the lambda reads useString and
                 // depth, so they must be set before this call.
-                paramEnumerators = PABCSystem.PABCSystem.ArrGen<IEnumerator<TestExpr>>( count, ( int a ) => {
-                    IEnumerator<TestExpr> enumerator;
-                    enumerator = TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
-                    return enumerator;
-                } );
+                paramEnumerators = PABCSystem.PABCSystem.ArrGen<IEnumerator<TestExpr>>( count, ( int a ) =>
+                    TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( ) );
                 index = 0;
             }
             else {
@@ -53,12 +50,7 @@ namespace ExprTester {
                     if ( index == count ) {
                         // Builds a new array on each success, so arrays handed out earlier are not
                         // changed by later steps.
-                        paramValues = _PABCSystem_impl.PABCSystem_implementation______.ConvertAll<IEnumerator<TestExpr>, TestExpr>( paramEnumerators, ( IEnumerator<TestExpr> a ) => {
-                            TestExpr value;
-                            IEnumerator<TestExpr> e = a;
-                            value = e.Current as TestExpr;
-                            return value;
-                        } );
+                        paramValues = _PABCSystem_impl.PABCSystem_implementation______.ConvertAll<IEnumerator<TestExpr>, TestExpr>( paramEnumerators, ( IEnumerator<TestExpr> a ) => a.Current );
                         current = paramValues;
                         state = 1;
                         Result = true;
@@ -138,19 +130,14 @@ namespace ExprTester {
         /// Builds the same generator as the lambda in MoveNext, using the current depth fields.
         /// </summary>
         public IEnumerator<TestExpr> CreateEnumerator( int index ) {
-            IEnumerator<TestExpr> Result;
-            Result = TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
-            return Result;
+            return TestExpr.GetAnyExprs( useString, depth ).GetEnumerator( );
         }
 
         /// <summary>
         /// Same conversion as the lambda passed to ConvertAll in MoveNext.
         /// </summary>
         public TestExpr SelectCurrent( IEnumerator<TestExpr> enumerator ) {
-            TestExpr Result;
-            IEnumerator<TestExpr> e = enumerator;
-            Result = e.Current as TestExpr;
-            return Result;
+            return enumerator.Current;
         }
 
         static TestExprArrayEnumerator() {

@@ -28,11 +28,10 @@ namespace ExprTester
         /// <returns>Решение простого выражения-функции</returns>
         internal override object GetExpRes()
         {
-            object res = null;
             // Arguments are evaluated, but the call itself always yields null, so parent sums
             // treat it as 0.
-            object[] os = SubExprs.ConvertAll(a => a.GetExpRes());
-            return res;
+            SubExprs.ConvertAll(a => a.GetExpRes());
+            return null;
         }
 
         /// <summary>
@@ -41,11 +40,9 @@ namespace ExprTester
         /// <returns>строка, описывающая выражение-функцию в программе</returns>
         public override string ToString()
         {
-            string res = "";
             // Prints as name(arg1,arg2), with arguments joined by commas and no surrounding
             // parentheses.
-            res = string.Format("{0}({1})", name, SubExprs.JoinIntoString(","));
-            return res;
+            return string.Format("{0}({1})", name, SubExprs.JoinIntoString(","));
         }
         #endregion
     }

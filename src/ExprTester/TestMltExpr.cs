@@ -32,7 +32,7 @@ namespace ExprTester
         internal override object GetExpRes()
         {
             IEnumerable<object> res =
-                SubExprs.ConvertAll(a => a.GetExpRes()) as IEnumerable<object>;
+                SubExprs.ConvertAll(a => a.GetExpRes());
             if (res.Any(a => a is string))
             {
                 // For string repetition, only the first string is used. The remaining non-string
@@ -67,20 +67,20 @@ namespace ExprTester
 
                 // The count is rounded half up, so 2.5 becomes 3. Three repetitions of "ab" give
                 // "ababab". Counts of 10000 or more are rejected.
-                var bi1 = new BigInteger(c + 0.5);
-                if (bi1 >= 10000)
+                var times = new BigInteger(c + 0.5);
+                if (times >= 10000)
                     throw new OkException();
 
-                var bi2 = bi1 * (BigInteger)st.Length;
+                var length = times * st.Length;
 
                 // The total length must fit in an int before it can be used as the StringBuilder
                 // capacity.
-                if (bi2 >= int.MaxValue)
+                if (length >= int.MaxValue)
                     throw new OkException();
 
-                StringBuilder sb = new StringBuilder((int)bi2);
+                StringBuilder sb = new StringBuilder((int)length);
 
-                int to = (int)bi1;
+                int to = (int)times;
                 for (int i = 1; i <= to; i++)
                     sb.Append(st);
 
@@ -88,11 +88,11 @@ namespace ExprTester
             }
             else
             {
-                var fvc = res.First();
+                var first = res.First();
 
                 // In the numeric branch null factors count as 0, so dividing by a null factor
                 // gives an infinity or NaN.
-                double c = fvc != null ? (double)fvc : 0;
+                double c = first != null ? (double)first : 0;
 
                 res.Skip(1).ForEach((a, i) =>
                 {
@@ -111,20 +111,8 @@ namespace ExprTester
         /// <returns>строка, описывающая выражение-мульт в программе</returns>
         public override string ToString()
         {
-            string res = "";
-            res = string.Format("({0}{1})", SubExprs[0],
-            SubExprs.Skip(1).Select((a, i) =>
-            {
-                string res1 = "";
-                TestExpr a1 = a;
-                int i1 = i;
-                res1 = (SignFlags[i1] ? '*' : '/') + a1.ToString();
-                return res1;
-            }
-            ).JoinIntoString("")
-            );
-
-            return res;
+            return string.Format("({0}{1})", SubExprs[0],
+                SubExprs.Skip(1).Select((a, i) => (SignFlags[i] ? '*' : '/') + a.ToString()).JoinIntoString(""));
         }
         #endregion
     }

@@ -39,10 +39,8 @@ namespace ExprTester
                     a =>
                     {
                         string res1 = "";
-                        var a1 = a;
-                        res1 = "";
-                        if (a1 is string) res1 = a1 as string;
-                        else if (a1 is double) res1 = ((double)a1).ToString(
+                        if (a is string) res1 = a as string;
+                        else if (a is double) res1 = ((double)a).ToString(
                             new NumberFormatInfo());
                         return res1;
                     }
@@ -50,11 +48,9 @@ namespace ExprTester
             else return res.ConvertAll(
                 (a, i) =>
                 {
-                    object a1 = a;
-                    int i1 = i;
                     // A null operand counts as 0. Otherwise it is added or subtracted by its flag,
                     // so the values {2,3} with flags {true,false} give -1.
-                    return a1 == null ? 0 : (SignFlags[i1] ? +1 : -1) * (double)a1;
+                    return a == null ? 0 : (SignFlags[i] ? +1 : -1) * (double)a;
                 }
                 ).Sum();
         }
@@ -69,14 +65,7 @@ namespace ExprTester
             if (!ContainsString())
                 res = string.Format(
                     "({0})", SubExprs.Select(
-                    (a, i) =>
-                    {
-                        string res1 = "";
-                        TestExpr a1 = a;
-                        int i1 = i;
-                        res1 = (SignFlags[i1] ? '+' : '-') + a1.ToString();
-                        return res1;
-                    }
+                    (a, i) => (SignFlags[i] ? '+' : '-') + a.ToString()
                     ).JoinIntoString(""));
             else
                 //если содержит строки, то считаем конкатенацией

@@ -43,11 +43,9 @@ namespace ExprTester
         /// <returns>строка, описывающая выражение-степень в программе</returns>
         public override string ToString()
         {
-            string res = "";
             // The printed form groups the exponents as a product, to match the evaluation:
             // (a^(b*c)).
-            res = string.Format("({0}^({1}))", SubExprs[0], SubExprs.Skip(1).JoinIntoString("*"));
-            return res;
+            return string.Format("({0}^({1}))", SubExprs[0], SubExprs.Skip(1).JoinIntoString("*"));
         }
         #endregion
     }
