@@ -84,9 +84,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -115,9 +113,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -216,9 +212,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -246,9 +240,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -348,9 +340,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -378,9 +368,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -471,9 +459,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -501,9 +487,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -595,9 +579,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -624,9 +606,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -716,9 +696,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -745,9 +723,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -839,9 +815,7 @@ namespace ExprParser
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -869,9 +843,7 @@ namespace ExprParser
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 

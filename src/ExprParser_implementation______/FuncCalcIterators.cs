@@ -62,9 +62,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -92,9 +90,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -175,9 +171,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -204,9 +198,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -286,9 +278,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -315,9 +305,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -397,9 +385,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -426,9 +412,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -509,9 +493,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -538,9 +520,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -620,9 +600,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -649,9 +627,7 @@ namespace ExprParser_implementation______
         {
             get
             {
-                Action Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 

@@ -75,9 +75,7 @@ namespace ExprTester {
 
         object IEnumerator.Current {
             get {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -102,9 +100,7 @@ namespace ExprTester {
 
         TestExpr[] IEnumerator<TestExpr[]>.Current {
             get {
-                TestExpr[] Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -200,9 +196,7 @@ namespace ExprTester {
 
         object IEnumerator.Current {
             get {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -224,9 +218,7 @@ namespace ExprTester {
 
         TestExpr IEnumerator<TestExpr>.Current {
             get {
-                TestExpr Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -342,9 +334,7 @@ namespace ExprTester {
 
         object IEnumerator.Current {
             get {
-                object Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
@@ -367,9 +357,7 @@ namespace ExprTester {
 
         TestExpr IEnumerator<TestExpr>.Current {
             get {
-                TestExpr Result;
-                Result = current;
-                return Result;
+                return current;
             }
         }
 
