@@ -19,10 +19,10 @@ namespace ExprParser
         {
         }
 
-        protected OptOSignedExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn)
+        protected OptOSignedExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars)
         {
-            Positive = LoadArr<OptExprBase>(br, nvn, svn, ovn);
-            Negative = LoadArr<OptExprBase>(br, nvn, svn, ovn);
+            Positive = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
+            Negative = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
         }
 
         protected internal override void MapChildren(Func<OptExprBase, OptExprBase> f)
@@ -51,10 +51,10 @@ namespace ExprParser
         {
         }
 
-        protected OptNSignedExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn)
+        protected OptNSignedExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars)
         {
-            Positive = LoadArr<OptNExprBase>(br, nvn, svn, ovn);
-            Negative = LoadArr<OptNExprBase>(br, nvn, svn, ovn);
+            Positive = LoadArr<OptNExprBase>(br, n_vars, s_vars, o_vars);
+            Negative = LoadArr<OptNExprBase>(br, n_vars, s_vars, o_vars);
         }
 
         protected internal override void MapChildren(Func<OptExprBase, OptExprBase> f)
@@ -105,7 +105,7 @@ namespace ExprParser
         {
         }
 
-        public OptOPlusExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, nvn, svn, ovn)
+        public OptOPlusExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, n_vars, s_vars, o_vars)
         {
         }
 
@@ -143,7 +143,7 @@ namespace ExprParser
         {
         }
 
-        public OptNPlusExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, nvn, svn, ovn)
+        public OptNPlusExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, n_vars, s_vars, o_vars)
         {
         }
 
@@ -184,9 +184,9 @@ namespace ExprParser
         {
         }
 
-        public OptSPlusExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn)
+        public OptSPlusExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars)
         {
-            Positive = LoadArr<OptExprBase>(br, nvn, svn, ovn);
+            Positive = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
         }
 
         protected internal override void MapChildren(Func<OptExprBase, OptExprBase> f)
@@ -229,7 +229,7 @@ namespace ExprParser
         {
         }
 
-        public OptOMltExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, nvn, svn, ovn)
+        public OptOMltExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, n_vars, s_vars, o_vars)
         {
         }
 
@@ -272,7 +272,7 @@ namespace ExprParser
         {
         }
 
-        public OptNMltExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, nvn, svn, ovn)
+        public OptNMltExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, n_vars, s_vars, o_vars)
         {
         }
 
@@ -315,10 +315,10 @@ namespace ExprParser
         {
         }
 
-        public OptSMltExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn)
+        public OptSMltExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars)
         {
-            Base = Load(br, nvn, svn, ovn);
-            Positive = (OptNExprBase)Load(br, nvn, svn, ovn);
+            Base = Load(br, n_vars, s_vars, o_vars);
+            Positive = (OptNExprBase)Load(br, n_vars, s_vars, o_vars);
         }
 
         protected internal override void MapChildren(Func<OptExprBase, OptExprBase> f)
@@ -366,9 +366,9 @@ namespace ExprParser
         {
         }
 
-        public OptOPowExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn)
+        public OptOPowExpr(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars)
         {
-            Positive = LoadArr<OptExprBase>(br, nvn, svn, ovn);
+            Positive = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
         }
 
         protected internal override void MapChildren(Func<OptExprBase, OptExprBase> f)

@@ -68,10 +68,10 @@ namespace ExprParser_implementation______
             CheckParams();
         }
 
-        protected OptSFuncExpr(BinaryReader br, string name, double[] nvn, string[] svn, object[] ovn)
+        protected OptSFuncExpr(BinaryReader br, string name, double[] n_vars, string[] s_vars, object[] o_vars)
         {
             this.name = name;
-            par = LoadArr<OptExprBase>(br, nvn, svn, ovn);
+            par = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
         }
     }
 
@@ -112,10 +112,10 @@ namespace ExprParser_implementation______
             CheckParamsBase();
         }
 
-        protected OptNFuncExpr(BinaryReader br, string name, double[] nvn, string[] svn, object[] ovn)
+        protected OptNFuncExpr(BinaryReader br, string name, double[] n_vars, string[] s_vars, object[] o_vars)
         {
             this.name = name;
-            par = LoadArr<OptExprBase>(br, nvn, svn, ovn);
+            par = LoadArr<OptExprBase>(br, n_vars, s_vars, o_vars);
         }
     }
 
@@ -146,7 +146,7 @@ namespace ExprParser_implementation______
             base.Save(bw);
         }
 
-        public OptFunc_Length(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "Length", nvn, svn, ovn)
+        public OptFunc_Length(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "Length", n_vars, s_vars, o_vars)
         {
         }
 
@@ -182,7 +182,7 @@ namespace ExprParser_implementation______
             base.Save(bw);
         }
 
-        public OptFunc_Num(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "Num", nvn, svn, ovn)
+        public OptFunc_Num(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "Num", n_vars, s_vars, o_vars)
         {
         }
 
@@ -219,7 +219,7 @@ namespace ExprParser_implementation______
             base.Save(bw);
         }
 
-        public OptFunc_Ord(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "Ord", nvn, svn, ovn)
+        public OptFunc_Ord(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "Ord", n_vars, s_vars, o_vars)
         {
         }
 
@@ -260,7 +260,7 @@ namespace ExprParser_implementation______
             base.Save(bw);
         }
 
-        public OptFunc_DeflyNum(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "DeflyNum", nvn, svn, ovn)
+        public OptFunc_DeflyNum(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "DeflyNum", n_vars, s_vars, o_vars)
         {
         }
 
@@ -297,7 +297,7 @@ namespace ExprParser_implementation______
             base.Save(bw);
         }
 
-        public OptFunc_Str(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "Str", nvn, svn, ovn)
+        public OptFunc_Str(BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "Str", n_vars, s_vars, o_vars)
         {
         }
 

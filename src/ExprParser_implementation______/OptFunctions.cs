@@ -79,7 +79,7 @@ namespace ExprParser_implementation______
 			base.Save(bw);
 		}
 		
-		public OptFunc_CutStr(System.IO.BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "CutStr", nvn, svn, ovn)
+		public OptFunc_CutStr(System.IO.BinaryReader br, double[] n_vars, string[] s_vars, object[] o_vars) : base(br, "CutStr", n_vars, s_vars, o_vars)
 		{
 			Initialize();
 		}
