@@ -65,11 +65,11 @@ namespace ExprTester
                     // With text allowed, an operand list holding more than one string-containing
                     // expression is skipped entirely, so only zero or one such operand reaches the
                     // checks below.
-                    if (allowString && a.Count(ContainsString) > 1) continue;
+                    if (allowString && a.Count(TestExpr.IsStringExpr) > 1) continue;
                     // If any operand contains a string, every one of the i - 1 operator flags is
                     // fixed to true instead of enumerating all 2^(i-1) combinations; for i = 2
                     // that is one expression instead of two.
-                    if (a.Any(ContainsString))
+                    if (a.Any(TestExpr.IsStringExpr))
                     {
                         yield return new TestMltExpr(a, PABCSystem.PABCSystem.ArrFill<bool>(i - 1, true));
                     }
@@ -85,11 +85,6 @@ namespace ExprTester
         IEnumerator IEnumerable.GetEnumerator()
         {
             return this.GetEnumerator();
-        }
-
-        public bool ContainsString(TestExpr a)
-        {
-            return a.ContainsString();
         }
 
         public bool allowString;
